@@ -6,11 +6,8 @@ using Welririx.UI.Web.Events;
 using Welririx.UI.Web.Controls;
 
 using Welririx.Core;
-using Welririx.Core.Search;
 using Welririx.Core.Business;
-using Welririx.Core.Validation;
 
-using Welririx.CDR.ComponentUILookup;
 using Welririx.Resources;
 
 
