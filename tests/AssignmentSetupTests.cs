@@ -129,6 +129,27 @@ public class AssignmentSetupTests
         Assert.Contains("  2 | E200 | South", reloaded);
     }
 
+    [Fact]
+    public void LookupPicksReviewerFromEmployeePopup()
+    {
+        string output = Run(ToHealthGroups + "select " + City + "\nlookup gdAssignmentList gcReviewer\npick gdEmployees E200\n" +
+            "add gdAssignmentList gcAssignmentArea=North\n");
+        Assert.Contains("applet EmployeePopupIDApplet opened", output);
+        Assert.Contains("  E300 | Chloe Lindqvist", After(output, "lookup"));
+        Assert.Contains("value uccTypes_gdAssignmentList!gcReviewer = E200", After(output, "pick"));
+        Assert.Contains("  1 | E200 | North", After(output, "add"));
+    }
+
+    [Fact]
+    public void LookupCancelledLeavesCell()
+    {
+        string output = Run(ToHealthGroups + "select " + City + "\nadd gdAssignmentList gcReviewer=E100 gcAssignmentArea=North\n" +
+            "lookup gdAssignmentList gcReviewer\nclick btnCancel\nupdate gdAssignmentList 1 gcAssignmentArea=East\n");
+        Assert.Contains("applet EmployeePopupIDApplet closed", output);
+        Assert.DoesNotContain("value ", output);
+        Assert.Contains("  1 | E100 | East", After(output, "update"));
+    }
+
     [Theory]
     [InlineData("btnClose")]
     [InlineData("btnOK")]
