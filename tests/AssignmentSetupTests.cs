@@ -150,6 +150,51 @@ public class AssignmentSetupTests
         Assert.Contains("  1 | E100 | East", After(output, "update"));
     }
 
+    private const string FireAssignments = ToHealthGroups + "expand REVW_2_1\nselect AGRP*CITY*2*1\nadd gdAssignmentList gcReviewer=E100 gcAssignmentArea=North\n" +
+        "select AGRP*COUNTY_EAST*2*1\nadd gdAssignmentList gcReviewer=E200 gcAssignmentArea=South\n";
+    private const string GetFromFire = "pick gdReviewTypes 2\nclick btnOK\n";
+
+    [Fact]
+    public void GetAssignmentsForReviewTypeCopiesSourceRowsOfLicenseType()
+    {
+        string output = Run(FireAssignments + "expand TCAT_3\nexpand TYPE_3\nexpand REVW_2_3\nselect AGRP*CITY*2*3\n" +
+            "add gdAssignmentList gcReviewer=E300 gcAssignmentArea=East\n" +
+            "menu REVW_1_1 Get Assignments\n" + GetFromFire + "select " + City + "\n" +
+            "menu REVW_1_1 Get Assignments\nclick btnReplace\n" + GetFromFire + "select AGRP*COUNTY_EAST*1*1\n");
+        Assert.StartsWith("> menu REVW_1_1 Get Assignments" + Environment.NewLine + "applet GetAssignedReviewersApplet opened", output.Substring(output.IndexOf("> menu REVW_1_1")));
+        Assert.Contains("  1 | HLT | Health Inspection", output);
+        string city = After(output, "select " + City);
+        Assert.Contains("  4 | E100 | North", city);
+        Assert.DoesNotContain("E300", city.Substring(0, city.IndexOf("> menu")));
+        Assert.Contains("page HasReviewAssignments.aspx opened (modal \"Assignments Exist\")", After(output, "menu REVW_1_1"));
+        string county = After(output, "select AGRP*COUNTY_EAST*1*1");
+        Assert.Contains("  7 | E200 | South", county);
+        Assert.DoesNotContain("  5 |", county);
+    }
+
+    [Fact]
+    public void GetAssignmentsForGroupCopiesThatGroupOnly()
+    {
+        string output = Run(FireAssignments + "menu " + City + " Get Assignments\n" + GetFromFire + "select AGRP*COUNTY_EAST*1*1\n");
+        Assert.DoesNotContain("Assignments Exist", output);
+        Assert.Contains("view uccTypes: AssignmentSetupGrid.ascx", After(output, "click btnOK"));
+        Assert.Contains("  3 | E100 | North", After(output, "click btnOK"));
+        Assert.DoesNotContain("E200", After(output, "select AGRP*COUNTY_EAST*1*1"));
+    }
+
+    [Theory]
+    [InlineData("btnReplace", "  4 | E100 | North\n")]
+    [InlineData("btnAdd", "  3 | E300 | West\n  4 | E100 | North\n")]
+    [InlineData("btnCancel", "  3 | E300 | West\n")]
+    public void AssignmentsExistPageReplacesAddsOrCancels(string button, string rows)
+    {
+        string output = Run(FireAssignments + "select " + City + "\nadd gdAssignmentList gcReviewer=E300 gcAssignmentArea=West\n" +
+            "menu " + City + " Get Assignments\nclick " + button + "\n" + (button == "btnCancel" ? "" : GetFromFire));
+        Assert.Contains("page HasReviewAssignments.aspx opened (modal \"Assignments Exist\")", output);
+        Assert.Equal(button != "btnCancel", output.Contains("applet GetAssignedReviewersApplet opened"));
+        Assert.EndsWith("Assignment Key | Reviewer | Assignment Area\n" + rows, output.Replace(Environment.NewLine, "\n"));
+    }
+
     [Theory]
     [InlineData("btnClose")]
     [InlineData("btnOK")]
