@@ -617,11 +617,10 @@ namespace Welririx.CDR.TradeLicense
 		}
         #endregion 
 
-        // 4.7 Move Assignment to Review Type level.
-        //  New functions to check for existing assignments before getting assignments.   
-        #region 4.7 Review Assigment and Clone Review and Assigment 
+        // These functions check for existing assignments before getting assignments.
+        #region Review Assigment and Clone Review and Assigment 
         /// <summary>
-        /// 4.7 New function for a specific review type
+        /// Gets the assignments for a specific review type.
         /// </summary>
         /// <returns></returns>
         public Result OnReviewTypeGetAssignments()
@@ -657,7 +656,7 @@ namespace Welririx.CDR.TradeLicense
                 nReviewTypeKey = Converter.CastToInt(nodeId.Substring(5, nLev1 - 5));
 
                 reviewAssignmentColl.ReviewType = nReviewTypeKey; 
-                result = reviewAssignmentColl.Load();  // #3 Populate Assignment Collection
+                result = reviewAssignmentColl.Load();  // Populate Assignment Collection
 
                 if (result.IsSuccess)
                 {
@@ -666,14 +665,14 @@ namespace Welririx.CDR.TradeLicense
                     // Otherwise the copy runs directly with the ALL option.
                     if (reviewAssignmentColl.Count > 0)       
                     {
-                        // #2 cache it on the page
+                        // cache it on the page
                         this.SaveStateValue(m_GET_LICTYPE_KEY, nLicenseTypeKey);
                         this.SaveStateValue(m_GET_REVIEWTYPE_KEY, nReviewTypeKey);
                         // An empty group marks a copy at review type level. OnCloneTypeSelect uses
                         // the empty value to choose the call without a group.
                         this.SaveStateValue(m_GET_GROUP, "");
 
-                        // #1 Open a new Page with Replace, Concatenate and Continue None options
+                        // Open a new Page with Replace, Concatenate and Continue None options
                         this.SaveStateValue(m_CURRENTPAGE, "HasReviewAssignments.aspx");   
                         this.OpenModalWindow(this.PagePath + "/HasReviewAssignments.aspx", 400, 211, "Assignments Exist");
                     }
@@ -698,7 +697,7 @@ namespace Welririx.CDR.TradeLicense
         }
        
           /// <summary>
-        /// 4.7 New Function
+        /// Gets the assignments with the option chosen on the Assignments Exist page.
         /// </summary>
         /// <param name="args"></param>
         /// <returns></returns>
@@ -799,12 +798,12 @@ namespace Welririx.CDR.TradeLicense
                 {
                     if (reviewAssignmentColl.Count > 0)       
                     {
-                        // #2 cache it on the page
+                        // cache it on the page
                         this.SaveStateValue(m_GET_LICTYPE_KEY,nLicenseTypeKey);
                         this.SaveStateValue(m_GET_REVIEWTYPE_KEY, nReviewTypeKey);
                         this.SaveStateValue(m_GET_GROUP, sGroup);
 
-                        // #1 Open a new Page with Replace, Concatenate and Continue None options
+                        // Open a new Page with Replace, Concatenate and Continue None options
                         this.SaveStateValue(m_CURRENTPAGE, "HasReviewAssignments.aspx");   
                         this.OpenModalWindow(this.PagePath + "/HasReviewAssignments.aspx", 400, 211, "Assignments Exist");
                     }
@@ -1014,7 +1013,7 @@ namespace Welririx.CDR.TradeLicense
                             wNode = new TreeNodeWeb(reviewTypeNodeId, (sCode + " - " + sDesc));
                             wNode.IconUrl = m_ReviewImageFile;
 
-                            // 5.0 The visible of the command is determined by the Form Instance Security 
+                            // The visible of the command is determined by the Form Instance Security 
                             if (this.CurrentUser.HasAccess(3761) && (this.CurrentUser.HasAccess(3763)))    
                             {   
                                 MenuCommand wCmd = null;
@@ -1087,7 +1086,7 @@ namespace Welririx.CDR.TradeLicense
                                 TreeNodeWeb wNode = new TreeNodeWeb(sNodeId, sAssignmentGroup);
                                 wNode.IconUrl = m_AssignmentGroupImageFile;
                                
-                                // 5.0 The visible of the command is determined by the Form Instance Security 
+                                // The visible of the command is determined by the Form Instance Security 
                                 if (this.CurrentUser.HasAccess(3761)
                                      && (this.CurrentUser.HasAccess(3763)))    
                                 {   
