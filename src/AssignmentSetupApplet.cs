@@ -216,8 +216,8 @@ namespace Welririx.CDR.TradeLicense
                     int nLev2 = nodeId.LastIndexOf("*");
 
                     // the LicenseType key is after the last separator (*)
-                    int nLicTyepKey = Converter.CastToInt(nodeId.Substring(nLev2 + 1));
-                    this.SaveStateValue(m_ASSIGN_LICTYPE_KEY, nLicTyepKey);
+                    int nLicTypeKey = Converter.CastToInt(nodeId.Substring(nLev2 + 1));
+                    this.SaveStateValue(m_ASSIGN_LICTYPE_KEY, nLicTypeKey);
 
                     // the ReviewType key is between the last two separators (*)
                     int nReviewTypeKey = Converter.CastToInt(nodeId.Substring(nLev1 + 1, (nLev2 - nLev1 - 1)));
@@ -714,17 +714,16 @@ namespace Welririx.CDR.TradeLicense
                 {
                     int nLicenseTypeKey = (int)this.GetStateValue(m_GET_LICTYPE_KEY);
                     int nReviewTypeKey  = (int)this.GetStateValue(m_GET_REVIEWTYPE_KEY);
-                    // Despite the local name, this value is the cached assignment group. An empty
-                    // string selects the review-type-level copy.
-                    string sReviewerId  = (this.GetStateValue(m_GET_GROUP)).ToString();
+                    // An empty group selects the review-type-level copy.
+                    string sGroup  = (this.GetStateValue(m_GET_GROUP)).ToString();
 
-                    if (sReviewerId.Length == 0)
+                    if (sGroup.Length == 0)
                     {
                         result = CallChildApplet("Welririx.CDR.TradeLicense.GetAssignedReviewersApplet", new EventDelegate(GetAssignedReviewersClosed), nLicenseTypeKey, nReviewTypeKey, nCloneType);
                     }
                     else
                     {
-                        result = CallChildApplet("Welririx.CDR.TradeLicense.GetAssignedReviewersApplet", new EventDelegate(GetAssignedReviewersClosed), nLicenseTypeKey, nReviewTypeKey, sReviewerId, nCloneType);
+                        result = CallChildApplet("Welririx.CDR.TradeLicense.GetAssignedReviewersApplet", new EventDelegate(GetAssignedReviewersClosed), nLicenseTypeKey, nReviewTypeKey, sGroup, nCloneType);
                     } 
                 }
             }
