@@ -1046,7 +1046,7 @@ namespace Welririx.CDR.TradeLicense
                     {  
                         // This sentinel is compared for exact equality below to treat an unset
                         // date as open-ended.
-                        DateTime defFromDate = new DateTime(1,1,1);
+                        DateTime defFromDate = DateTime.MinValue;
                         DateTime defToDate   = DateTime.Now;
                         
                         DateTime dtEffDate;
@@ -1068,7 +1068,7 @@ namespace Welririx.CDR.TradeLicense
                             dtEffDate = group.EffectiveDate;
                             dtExpDate = group.ExpireDate;
                              
-                            // A date equal to DateTime(1,1,1) counts as unset. A group is shown
+                            // A date equal to DateTime.MinValue counts as unset. A group is shown
                             // only when it has taken effect (effective date unset or not after
                             // now) and has not yet expired (expire date unset or strictly after
                             // now).

@@ -27,7 +27,7 @@ namespace Welririx.CDR.TradeLicense
 
         public int AssignmentGroupKey { get; private set; }
         public string AssignmentGroup { get; set; }
-        /// <summary>new DateTime(1,1,1) when unset, as ExpireDate.</summary>
+        /// <summary>DateTime.MinValue when unset, as ExpireDate.</summary>
         public DateTime EffectiveDate { get; private set; }
         public DateTime ExpireDate { get; private set; }
 
@@ -46,8 +46,8 @@ namespace Welririx.CDR.TradeLicense
         {
             AssignmentGroupKey = r.GetInt32(0);
             AssignmentGroup = r.GetString(1);
-            EffectiveDate = r.IsDBNull(2) ? new DateTime(1, 1, 1) : r.GetDateTime(2);
-            ExpireDate = r.IsDBNull(3) ? new DateTime(1, 1, 1) : r.GetDateTime(3);
+            EffectiveDate = r.IsDBNull(2) ? DateTime.MinValue : r.GetDateTime(2);
+            ExpireDate = r.IsDBNull(3) ? DateTime.MinValue : r.GetDateTime(3);
             return this;
         }
     }
