@@ -691,9 +691,7 @@ namespace Welririx.CDR.TradeLicense
         /// </summary>
         public Result GetAssignedReviewersClosed(params object[] val)
         {
-            Result result = Result.Success;
-            result = DisplayNodeGrid();
-            return result;
+            return DisplayNodeGrid();
         }
        
           /// <summary>
@@ -1015,9 +1013,7 @@ namespace Welririx.CDR.TradeLicense
                             // The visible of the command is determined by the Form Instance Security 
                             if (this.CurrentUser.HasAccess(3761) && (this.CurrentUser.HasAccess(3763)))    
                             {   
-                                MenuCommand wCmd = null;
-                                wCmd = new MenuCommand("Get Assignments", "OnReviewTypeGetAssignments");
-                                wNode.ContextMenu.Add(wCmd);
+                                wNode.ContextMenu.Add(new MenuCommand("Get Assignments", "OnReviewTypeGetAssignments"));
                             }
 
                             Page.AddCommand(new CmdAddTreeNode(m_LICTYPE_TREE_ID, sNodeId, wNode, true));                         
@@ -1089,9 +1085,7 @@ namespace Welririx.CDR.TradeLicense
                                 if (this.CurrentUser.HasAccess(3761)
                                      && (this.CurrentUser.HasAccess(3763)))    
                                 {   
-                                    MenuCommand wCmd = null;
-                                    wCmd = new MenuCommand("Get Assignments", "OnGetAssignments");
-                                    wNode.ContextMenu.Add(wCmd);
+                                    wNode.ContextMenu.Add(new MenuCommand("Get Assignments", "OnGetAssignments"));
                                 }
 
                                 Page.AddCommand(new CmdAddTreeNode(m_LICTYPE_TREE_ID, sReviewTypeNodeId, wNode, true));                         
